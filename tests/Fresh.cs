@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+using _Scripts;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Each test starts as a fresh install with its own prefs file, its input typed into the console
+    /// and the console's output kept.
+    /// </summary>
+    public abstract class Fresh : IDisposable
+    {
+        protected readonly StringWriter Output = new StringWriter();
+
+        protected Fresh()
+        {
+            PlayerPrefs.Path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
+            UnityPurchasing.Paid = false;
+            Console.SetOut(Output);
+            Type("");
+            Restart();
+        }
+
+        protected static void Type(string lines)
+        {
+            Console.SetIn(new StringReader(lines));
+        }
+
+        /// <summary>
+        /// Quits the program: what is kept is what the prefs file holds.
+        /// </summary>
+        protected static void Restart()
+        {
+            Engine.Reset();
+            SoundManager.Instance = null;
+            PlayerPrefs.Path = PlayerPrefs.Path;
+        }
+
+        public void Dispose()
+        {
+            File.Delete(PlayerPrefs.Path);
+        }
+    }
+}
