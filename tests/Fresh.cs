@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Example;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -39,6 +41,16 @@ namespace Tests
             Engine.Reset();
             SoundManager.Instance = null;
             PlayerPrefs.Path = PlayerPrefs.Path;
+        }
+
+        /// <summary>
+        /// The line of the printed screen that shows the named object, or null when it is hidden.
+        /// </summary>
+        protected string Line(string name)
+        {
+            Output.GetStringBuilder().Clear();
+            Program.PrintScreen();
+            return Output.ToString().Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l == name || l.StartsWith(name + ":") || l.StartsWith(name + " ("));
         }
 
         public void Dispose()

@@ -309,9 +309,9 @@ namespace _Scripts
         }
 
         /// <summary>
-        /// Non-ace points are summed first, then each ace adds 11 if the total stays at 21 or
-        /// below, else 1. Example: 7 + 5 + ace gives 12, and 12 + 11 = 23, so the ace counts 1 for
-        /// a total of 13.
+        /// Non-ace points are summed first, then each ace adds 11 if the total, with every
+        /// remaining ace at 1, stays at 21 or below, else 1. Example: 10 + ace + ace gives 12, as
+        /// 10 + 11 + 1 = 22.
         /// </summary>
         int GetPlayerPoints()
         {
@@ -332,7 +332,7 @@ namespace _Scripts
 
             for (var i = 0; i < aceCount; i++)
             {
-                if (points + 11 > 21)
+                if (points + 11 + (aceCount - 1 - i) > 21)
                 {
                     points += 1;
                 }
@@ -367,7 +367,7 @@ namespace _Scripts
 
             for (var i = 0; i < aceCount; i++)
             {
-                if (points + 11 > 21)
+                if (points + 11 + (aceCount - 1 - i) > 21)
                 {
                     points += 1;
                 }
@@ -544,8 +544,8 @@ namespace _Scripts
         }
 
         /// <summary>
-        /// Moves in fixed-timestep steps along _cardPlacementCurve. With a 0.02 s step and time
-        /// 0.4, it takes about 21 steps, and the last one lands at curve(1).
+        /// Moves in fixed-timestep steps along _cardPlacementCurve, then lands at endPosition, as
+        /// the float steps may end short of curve(1).
         /// </summary>
         IEnumerator MoveCardSequence(GameObject card, Vector3 startPosition, Vector3 endPosition, float time)
         {
@@ -557,25 +557,27 @@ namespace _Scripts
                 elapsedTime += Time.fixedDeltaTime;
                 yield return new WaitForFixedUpdate();
             }
+            card.transform.position = endPosition;
         }
         
         IEnumerator MoveLastCardSequence(GameObject card, Vector3 startPosition, Vector3 endPosition, float time)
         {
             var elapsedTime = 0f;
 
-            // Each step turns toward 90° past the card's current rotation, not its starting
-            // rotation, so the steps compound.
+            // Each step turns toward 90° past the rotation the card had when the move began.
+            var rotationDegrees = new Vector3(0, 0, 90);
+            var startRotation = card.transform.rotation;
+            var endRotation = startRotation * Quaternion.Euler(rotationDegrees);
             while (elapsedTime <= time)
             {
                 card.transform.position = Vector3.Lerp(startPosition, endPosition, _cardPlacementCurve.Evaluate(elapsedTime / time));
-                var rotationDegrees = new Vector3(0, 0, 90);
-                var startRotation = card.transform.rotation;
-                var endRotation = startRotation * Quaternion.Euler(rotationDegrees);
                 var rotationRate = elapsedTime / time;
                 card.transform.rotation = Quaternion.Lerp(startRotation, endRotation, rotationRate);
                 elapsedTime += Time.fixedDeltaTime;
                 yield return new WaitForFixedUpdate();
             }
+            card.transform.position = endPosition;
+            card.transform.rotation = endRotation;
         }
 
         /// <summary>
