@@ -8,8 +8,8 @@ namespace _Scripts
 {
     public class MarketManager : MonoBehaviour, IStoreListener
     {
-        private static IStoreController _storeController;
-        private static IExtensionProvider _storeExtensionProvider;
+        private IStoreController _storeController;
+        private IExtensionProvider _storeExtensionProvider;
         private const string KProductIdMini = "pb_mini_pack";
         private const string KProductIdMidi = "pb_midi_pack";
         private const string KProductIdMaxi = "pb_maxi_pack";
