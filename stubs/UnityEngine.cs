@@ -200,7 +200,7 @@ namespace UnityEngine
         /// One frame of Time.fixedDeltaTime: the pending scene, Awake, Start, Update, the
         /// coroutines that are due, then the objects destroyed during the frame.
         /// </summary>
-        public static void Frame()
+        private static void Frame()
         {
             _frame++;
             if (SceneManager.Pending is int index)

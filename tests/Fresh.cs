@@ -44,6 +44,17 @@ namespace Tests
         }
 
         /// <summary>
+        /// Types each line into the start; each must name a click of the scene on screen.
+        /// </summary>
+        protected static void Click(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Assert.True(Program.Click(line), line);
+            }
+        }
+
+        /// <summary>
         /// The line of the printed screen that shows the named object, or null when it is hidden.
         /// </summary>
         protected string Line(string name)

@@ -16,9 +16,9 @@ namespace Tests
             Program.Launch();
             foreach (var (click, scene) in new[] { ("Play", typeof(GameManager)), ("Market", typeof(MarketManager)), ("Settings", typeof(SettingsManager)), ("Tutorial", typeof(TutorialManager)) })
             {
-                Program.Click(click);
+                Click(click);
                 Assert.IsType(scene, Program.Scene);
-                Program.Click(scene == typeof(GameManager) ? "Menu" : "Back");
+                Click(scene == typeof(GameManager) ? "Menu" : "Back");
                 Assert.IsType<MenuManager>(Program.Scene);
             }
         }
@@ -27,15 +27,13 @@ namespace Tests
         public void VolumeBarsMoveWithinZeroToFifteenAndAreAppliedAndSaved()
         {
             Program.Launch();
-            Program.Click("Settings");
+            Click("Settings");
             Assert.Equal("musicGrid: 8", Line("musicGrid"));
             for (var i = 0; i < 9; i++)
             {
-                Program.Click("Music_Up");
-                Program.Click("Sound_Down");
+                Click("Music_Up", "Sound_Down");
             }
-            Program.Click("Music_Down");
-            Program.Click("Sound_Up");
+            Click("Music_Down", "Sound_Up");
             Assert.Equal("musicGrid: 14", Line("musicGrid"));
             Assert.Equal("soundGrid: 1", Line("soundGrid"));
             Assert.Equal(14 / 15f, SoundManager.Instance.MusicSource.volume);
@@ -44,7 +42,7 @@ namespace Tests
             Restart();
             Program.Launch();
             Assert.Equal(14 / 15f, SoundManager.Instance.MusicSource.volume);
-            Program.Click("Settings");
+            Click("Settings");
             Assert.Equal("soundGrid: 1", Line("soundGrid"));
         }
 
@@ -54,12 +52,11 @@ namespace Tests
             Program.Launch();
             for (var visit = 0; visit < 2; visit++)
             {
-                Program.Click("Market");
-                Program.Click("BuyMini");
+                Click("Market", "BuyMini");
                 Assert.Equal("menuButton (enabled)", Line("menuButton"));
                 Assert.Equal("miniButton (enabled)", Line("miniButton"));
                 Assert.Equal(10000, MoneyManager.GetCoins());
-                Program.Click("Back");
+                Click("Back");
             }
         }
 
@@ -73,8 +70,7 @@ namespace Tests
         {
             Program.Launch();
             UnityPurchasing.Paid = true;
-            Program.Click("Market");
-            Program.Click(buy);
+            Click("Market", buy);
             Assert.Equal(10000 + coins, MoneyManager.GetCoins());
             Assert.Equal("coinText: " + (10000 + coins), Line("coinText"));
         }

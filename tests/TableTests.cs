@@ -22,9 +22,7 @@ namespace Tests
             {
                 Program.Deck.Cards = Enumerable.Repeat(Program.Deck.Cards[rank - 1], 52).ToList();
             }
-            Program.Click("Play");
-            Program.Click("AddBet 100");
-            Program.Click("SetBet");
+            Click("Play", "AddBet 100", "SetBet");
         }
 
         private Transform PlayerHand => (Transform)typeof(GameManager)
@@ -34,21 +32,17 @@ namespace Tests
         public void BetsStayWithinTheCoinsAndNoBetOrNoCoinsDealsNothing()
         {
             Program.Launch();
-            Program.Click("Play");
-            Program.Click("AddBet 500");
-            Program.Click("AddBet -1000");
-            Program.Click("AddBet 20000");
+            Click("Play", "AddBet 500", "AddBet -1000", "AddBet 20000");
             Assert.Equal("betText: 500", Line("betText"));
-            Program.Click("AddBet 1");
+            Click("AddBet 1");
             Assert.Equal("betText: 10000", Line("betText"));
-            Program.Click("AddBet -1");
-            Program.Click("SetBet");
+            Click("AddBet -1", "SetBet");
             Assert.Equal("betText: 0", Line("betText"));
             Assert.Equal("playerHandTransform: 0", Line("playerHandTransform"));
             Assert.NotNull(Line("bettingInterface"));
 
             MoneyManager.SetCoins(0);
-            Program.Click("Rematch");
+            Click("Rematch");
             Assert.NotNull(Line("notEnoughCoinsInterface"));
             Assert.Null(Line("bettingInterface"));
         }
@@ -70,7 +64,7 @@ namespace Tests
         public void AHitThatBustsLosesTheBet()
         {
             Deal(rank: 8);
-            Program.Click("Hit");
+            Click("Hit");
             Assert.Equal("pointsText: 24", Line("pointsText"));
             Assert.NotNull(Line("loseInterface"));
             Assert.NotNull(Line("watchAdButton"));
@@ -82,7 +76,7 @@ namespace Tests
         {
             Deal(seed: 1049);
             Assert.Equal("playerHandTransform: 2 A♣ A♥", Line("playerHandTransform"));
-            Program.Click("Hit");
+            Click("Hit");
             Assert.Equal("pointsText: 12", Line("pointsText"));
             Assert.NotNull(Line("playingInterface"));
         }
@@ -95,7 +89,7 @@ namespace Tests
         public void OnAStandTheDealerShowsTheFirstCardDrawsToSeventeenAndTheTotalsSettle(int seed, int rank, string result, string dealerHand, int coins)
         {
             Deal(seed, rank);
-            Program.Click("Stand");
+            Click("Stand");
             Assert.Equal(dealerHand, Line("dealerHandTransform"));
             Assert.NotNull(Line(result));
             Assert.Equal(coins, MoneyManager.GetCoins());
@@ -105,7 +99,7 @@ namespace Tests
         public void ADoubleTakesOneSidewaysCardAndSettlesTheDoubledBetUnlessCoinsFallShort()
         {
             Deal(rank: 5);
-            Program.Click("Double");
+            Click("Double");
             Assert.Equal("betText: 200", Line("betText"));
             Assert.Equal("playerHandTransform: 3 5♥ 5♥ 5♥", Line("playerHandTransform"));
             var card = PlayerHand.GetChild(2);
@@ -114,10 +108,7 @@ namespace Tests
             Assert.Equal("dealerHandTransform: 4 5♥ 5♥ 5♥ 5♥", Line("dealerHandTransform"));
             Assert.Equal(9800, MoneyManager.GetCoins());
 
-            Program.Click("Rematch");
-            Program.Click("AddBet 1");
-            Program.Click("SetBet");
-            Program.Click("Double");
+            Click("Rematch", "AddBet 1", "SetBet", "Double");
             Assert.Equal("betText: 9800", Line("betText"));
             Assert.Equal("playerHandTransform: 2 5♥ 5♥", Line("playerHandTransform"));
             Assert.NotNull(Line("playingInterface"));
@@ -127,24 +118,17 @@ namespace Tests
         public void QuittingMidRoundCostsTheBetAndARematchStartsAnEmptyBettingRound()
         {
             Deal(rank: 9);
-            Program.Click("Menu");
+            Click("Menu");
             Assert.IsType<MenuManager>(Program.Scene);
             Assert.Equal(9900, MoneyManager.GetCoins());
 
-            Program.Click("Play");
-            Program.Click("AddBet 100");
-            Program.Click("SetBet");
-            Program.Click("Stand");
-            Program.Click("Rematch");
+            Click("Play", "AddBet 100", "SetBet", "Stand", "Rematch");
             Assert.Equal("playerHandTransform: 0", Line("playerHandTransform"));
             Assert.Equal("dealerHandTransform: 0", Line("dealerHandTransform"));
             Assert.Equal("betText: 0", Line("betText"));
             Assert.NotNull(Line("bettingInterface"));
 
-            Program.Click("AddBet 100");
-            Program.Click("SetBet");
-            Program.Click("Stand");
-            Program.Click("Menu");
+            Click("AddBet 100", "SetBet", "Stand", "Menu");
             Assert.Equal(9900, MoneyManager.GetCoins());
         }
 
@@ -154,9 +138,9 @@ namespace Tests
         public void AfterALossAFinishedAdGivesFiveHundredCoinsAndEveryAdANewRound(string result, int coins)
         {
             Deal(rank: 8);
-            Program.Click("Hit");
+            Click("Hit");
             Type(result + "\n");
-            Program.Click("ShowAd");
+            Click("ShowAd");
             Assert.Equal(coins, MoneyManager.GetCoins());
             Assert.Equal("coinText: " + coins, Line("coinText"));
             Assert.NotNull(Line("bettingInterface"));
