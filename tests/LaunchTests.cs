@@ -15,7 +15,7 @@ namespace Tests
         {
             Type("Rate Now & Earn!\n");
             Program.Launch();
-            Assert.Equal(10000, MoneyManager.GetCoins());
+            Assert.Equal(20000, MoneyManager.GetCoins());
             Assert.Equal(10, MoneyManager.GetStars());
             Assert.Contains("Rate Us & Earn!", Output.ToString());
             Assert.Contains(Store, Output.ToString());

@@ -115,11 +115,13 @@ namespace Tests
         }
 
         [Fact]
-        public void QuittingMidRoundCostsTheBetAndARematchStartsAnEmptyBettingRound()
+        public void QuittingMidRoundCostsTheBetButNotWhileBettingAndARematchStartsAnEmptyBettingRound()
         {
             Deal(rank: 9);
             Click("Menu");
             Assert.IsType<MenuManager>(Program.Scene);
+            Assert.Equal(9900, MoneyManager.GetCoins());
+            Click("Play", "AddBet 100", "Quit");
             Assert.Equal(9900, MoneyManager.GetCoins());
 
             Click("Play", "AddBet 100", "SetBet", "Stand", "Rematch");

@@ -83,14 +83,15 @@ namespace _Scripts
         }
 
         /// <summary>
-        /// Leaving mid-round costs the bet. Once the round has been settled or ended, nothing is
-        /// deducted.
+        /// Leaving mid-round costs the bet. While betting, or once the round has been settled or
+        /// ended, nothing is deducted.
         /// </summary>
         public void OnClick_Quit()
         {
             SoundManager.Instance.PlaySound(SoundManager.Instance.HitSound);
-            if (!(_currentGameState == GameState.Win || _currentGameState == GameState.Lose ||
-                  _currentGameState == GameState.Draw || _currentGameState == GameState.Ended)) 
+            if (!(_currentGameState == GameState.Betting || _currentGameState == GameState.Win ||
+                  _currentGameState == GameState.Lose || _currentGameState == GameState.Draw ||
+                  _currentGameState == GameState.Ended)) 
                 MoneyManager.AddCoins(-MoneyManager.GetBet());
             
             print("Quit Tapped");
@@ -251,6 +252,8 @@ namespace _Scripts
                 else
                 {
                     _dealerPoints = GetDealerPoints();
+                    _dealerPointsObject.SetActive(true);
+                    _dealerPointsText.text = string.Empty + _dealerPoints;
 
 
 

@@ -72,6 +72,7 @@ namespace _Scripts
                 if (pressedButton == "Rate Now & Earn!" || pressedButton == "Hemen Puanla!")
                 {
                     Application.OpenURL("http://play.google.com/store/apps/details?id=problackjack.problackjack");
+                    MoneyManager.AddCoins(10000);
                 }
             }
             else
@@ -79,6 +80,7 @@ namespace _Scripts
                  if (pressedButton == "Rate Now & Earn!" || pressedButton == "Hemen Puanla!")
                 {
                     Application.OpenURL("http://play.google.com/store/apps/details?id=problackjack.problackjack");
+                    MoneyManager.AddCoins(10000);
                 }
             }
         }
