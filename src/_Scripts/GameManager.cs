@@ -720,8 +720,7 @@ namespace _Scripts
         public void OnClick_AddBet(int amount)
         {
             SoundManager.Instance.PlaySound(SoundManager.Instance.ChipSound);
-            int currentBet;
-            currentBet = MoneyManager.GetBet();
+            var currentBet = MoneyManager.GetBet();
             var startingPoints = currentBet;
             // An amount of 1 means all-in and -1 clears the bet, so neither can be used as a plain
             // step. Any other amount applies only if the bet stays between 0 and the coin total;
