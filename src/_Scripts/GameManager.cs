@@ -416,7 +416,7 @@ namespace _Scripts
             // every step afterwards.
             card.transform.SetParent(_playerHandTransform, false);
             _playersHand.Add(_playingDeck.ElementAt(_playingDeck.Count-1));
-            _playingDeck.RemoveAt((_playingDeck.Count - 1));
+            _playingDeck.RemoveAt(_playingDeck.Count - 1);
             _playerPoints = GetPlayerPoints();
             _pointsText.text = string.Empty + _playerPoints;
         }
@@ -434,7 +434,7 @@ namespace _Scripts
                     new Vector3(_playerHandTransform.position.x + _playersHand.Count / 3f, _playerHandTransform.position.y, _playerHandTransform.position.z - _playersHand.Count), .4f));
             card.transform.SetParent(_playerHandTransform, false);
             _playersHand.Add(_playingDeck.ElementAt(_playingDeck.Count-1));
-            _playingDeck.RemoveAt((_playingDeck.Count - 1));
+            _playingDeck.RemoveAt(_playingDeck.Count - 1);
             _playerPoints = GetPlayerPoints();
             _pointsText.text = string.Empty + _playerPoints;
         }
@@ -453,7 +453,7 @@ namespace _Scripts
             new Vector3(_dealerHandTransform.position.x + _dealersHand.Count / 3f, _dealerHandTransform.position.y, _dealerHandTransform.position.z - _dealersHand.Count), .4f));
             card.transform.SetParent(_dealerHandTransform, false);
             _dealersHand.Add(_playingDeck.ElementAt(_playingDeck.Count-1));
-            _playingDeck.RemoveAt((_playingDeck.Count - 1));
+            _playingDeck.RemoveAt(_playingDeck.Count - 1);
         }
 
         /// <summary>
