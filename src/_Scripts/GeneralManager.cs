@@ -7,7 +7,7 @@ namespace _Scripts
     public class GeneralManager : MonoBehaviour
     {
         public static GeneralManager Instance;
-        private static OneSignal.NotificationOpened gh;
+        private static OneSignal.NotificationOpened _notificationOpened;
 
 
         void Start()
